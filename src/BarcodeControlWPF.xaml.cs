@@ -1103,7 +1103,7 @@ namespace Net.PelriNex
                 
                 gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 2, textY, formattedText.Width, textHeight));
                 InitFormattedText(humanTextStr[7].ToString());
-                gp.DrawText(formattedText, new Point(textX + formattedText.Width + formattedText.Width * 3 + skipBarWidth * 48 + 4, textY));
+                gp.DrawText(formattedText, new Point(textX + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 4, textY));
             }
             else if (BarcodeType == Barcode.Barcodes.BarcodeEnum.EAN8)
             {                
