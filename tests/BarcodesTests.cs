@@ -112,8 +112,11 @@ namespace Net.PelriNex.BarcodeControlWPF.Tests
         [InlineData(Barcodes.BarcodeEnum.EXT5, "52495", "bwbbwbbbwwbwbwwbwwbbwbwwbbbwbwbwwwbwbbwbwbbwwwb", "52495")]
         [InlineData(Barcodes.BarcodeEnum.Industrial2of5, "12", "bbbwbbbwbwbbbwbwbwbwbbbwbwbbbwbwbwbbbwbbbwbwbbb", "12")]
         [InlineData(Barcodes.BarcodeEnum.POSTNET, "12345", "bsisisisbsbsisisbsisbsisisbsbsisisbsisisbsisbsisbsisisbsisbsisb", "123455")]
+        // A mod 79 checksum of 71, which skips both finder pairs that are not used.
+        [InlineData(Barcodes.BarcodeEnum.GS1Databar14, "5744116292717", "aAdAaAcBbBaCiAaBcAbBaAcAaAbDbAcAaEeCaAbAhAaAaA", "(01)57441162927176")]
         [InlineData(Barcodes.BarcodeEnum.GS1DatabarLimited, "1501234567890", "aAcBbBcBaBaAaAbCaAbAaAaBaAbBaAbAbAaBcBaCbBbBaAe", "(01)15012345678907")]
         [InlineData(Barcodes.BarcodeEnum.GS1DatabarExpanded, "(01)12345678", "aAdAaAdBcAaHdAaAaBdAdAcAbEcAaCaAaDfCcDaAbBcAaCbEaAbBcFdAaAa", "(01)12345678")]
+        [InlineData(Barcodes.BarcodeEnum.GS1DatabarExpanded, "(10)1234567890123", "aAaBbAdBcBaHdAaAcAgAaBaAbEcAaCaAaDfCcDaAbBcAaDcAaBaDcFdAaAaCbAcBdAa", "(10)1234567890123")]
         public void EncodedDataGivesTheKnownElements(Barcodes.BarcodeEnum type, string data, string elements, string humanText)
         {
             Barcodes barcodes = Encode(type, data, No);
@@ -152,7 +155,7 @@ namespace Net.PelriNex.BarcodeControlWPF.Tests
         [Theory]
         [InlineData(Barcodes.BarcodeEnum.Code39, "CODE39", "CODE39W")]
         [InlineData(Barcodes.BarcodeEnum.Code39ASCII, "a", "a8")]
-        [InlineData(Barcodes.BarcodeEnum.CodeCodabar, "12345", "123450")]
+        [InlineData(Barcodes.BarcodeEnum.CodeCodabar, "1234", "12345")]
         [InlineData(Barcodes.BarcodeEnum.I2of5, "1234", "012348")]
         [InlineData(Barcodes.BarcodeEnum.Industrial2of5, "1234", "12348")]
         [InlineData(Barcodes.BarcodeEnum.ModifiedPlessy, "1234567", "12345674")]
@@ -179,9 +182,9 @@ namespace Net.PelriNex.BarcodeControlWPF.Tests
         {
             Dictionary<DecodeHintType, object> gs1 = new Dictionary<DecodeHintType, object>();
             gs1[DecodeHintType.ASSUME_GS1] = true;
-            Barcodes barcodes = Encode(Barcodes.BarcodeEnum.UCCEAN, "(10)12(11)991231(17)201231(21)AB", No);
+            Barcodes barcodes = Encode(Barcodes.BarcodeEnum.UCCEAN, "(10)12(11)991231(21)AB(17)201231", No);
 
-            Assert.Equal("]C1" + "1012\u001D1199123117201231" + "21AB", ReadBack(Barcodes.BarcodeEnum.UCCEAN, barcodes.EncodedData, new Code128Reader(), gs1));
+            Assert.Equal("]C1" + "1012\u001D1199123121AB\u001D17201231", ReadBack(Barcodes.BarcodeEnum.UCCEAN, barcodes.EncodedData, new Code128Reader(), gs1));
         }
 
         [Fact]
