@@ -189,6 +189,8 @@ namespace Net.PelriNex.Barcode
         private static string ExpandedBits(string content)
         {
             StringBuilder bits = new StringBuilder("00000");
+            string numeric = Numbers + Fnc1;
+            // 0 numeric, 1 alphanumeric, 2 ISO 646.
             int mode = 0;
             int i = 0;
             while (i < content.Length)
@@ -198,8 +200,7 @@ namespace Net.PelriNex.Barcode
                 int digitRun = DigitRun(content, i);
                 if (mode == 0)
                 {
-                    string numeric = Numbers + Fnc1;
-                    if (numeric.IndexOf(c) >= 0 && numeric.IndexOf(next) >= 0 && i + 1 < content.Length)
+                    if (numeric.IndexOf(c) >= 0 && numeric.IndexOf(next) >= 0)
                     {
                         AppendBits(bits, 11 * numeric.IndexOf(c) + numeric.IndexOf(next) + 8, 7);
                         i += 2;
