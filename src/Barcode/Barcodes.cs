@@ -503,7 +503,7 @@ namespace Net.PelriNex.Barcode
                 stop = text[text.Length - 1];
                 last = text.Length - 1;
             }
-            string shown = Keep(text.Substring(first, last - first), "0123456789-$:/.+");
+            string shown = Keep(text.Substring(first, last - first), CodabarCharacters.Substring(0, 16));
             if (shown.Length == 0)
                 return;
             if (checkDigit == YesNoEnum.Yes)
