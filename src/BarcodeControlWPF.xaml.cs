@@ -650,12 +650,12 @@ namespace Net.PelriNex
                         {
                             firstChar = humanTextStr[0];
                         }
+                        InitFormattedText(firstChar.ToString());
                         // EAN8 has no digit outside the bars, so it gets no left margin.
                         if (BarcodeType == Barcode.Barcodes.BarcodeEnum.EAN8)
                             guardWidth = 0;
                         else
                         {
-                            InitFormattedText(firstChar.ToString());
                             guardWidth = formattedText.Width + 1;
                         }
                         if ((BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCA) || (BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCE))
