@@ -907,21 +907,13 @@ namespace Net.PelriNex
         {
             InitFormattedText(humanTextStr);
 
-            Brush bgBG = Background;            
-            bgBG = whiteBrush;
-
-            Brush bgFG = Foreground;            
-            bgFG = blackBrush;
-
             double humanTextWidth = formattedText.Width;
-            double humanTextHeight = formattedText.Height;
 
             // Placement uses ActualWidth, which may still be the old size when OnRender has just
             // changed Width.
             double wndwidth = ActualWidth;
                         
-            double textHeight;                        
-            textHeight = formattedText.Height;
+            double textHeight = formattedText.Height;
 
             double textX = 0;            
             double textY = 0;
@@ -960,7 +952,7 @@ namespace Net.PelriNex
                                (BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCE))
                     {
                         textX = 0;
-                        DrawExtendedText(gp, humanTextStr, bgBG, bgFG, textHeight, textX, textY);
+                        DrawExtendedText(gp, humanTextStr, whiteBrush, blackBrush, textHeight, textX, textY);
                         extendedDrawn = true;
                     }
                 }
@@ -968,7 +960,7 @@ namespace Net.PelriNex
                 {
                     // The strip is one unit taller than the text to cover any bar edge left below
                     // it.
-                    gp.DrawRectangle(bgBG, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight + 1));                
+                    gp.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight + 1));                
                     gp.DrawText(formattedText, new Point(textX, textY));
                 }
                 // The ISBN/ISSN line goes on the side away from the main text: at the top when the
@@ -1002,7 +994,7 @@ namespace Net.PelriNex
                             textY = clrect.Height - textHeight;
                         }
 
-                        gp.DrawRectangle(bgBG, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight));
+                        gp.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight));
                         gp.DrawText(formattedText, new Point(textX, textY));
                     }
                 }
