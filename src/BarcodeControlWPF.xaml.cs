@@ -563,7 +563,6 @@ namespace Net.PelriNex
                 // The width is worked out from the number of human-readable characters, five small
                 // and five large parts per character, plus a fixed allowance for the frame bars.
                 barcodeDrawWidth = humanTextStr.Length * 5 * barWidthSmall + humanTextStr.Length * 5 * barWidthLarge + 4 * 0.96 + 4 * 0.624;
-                barcodeDrawHeight = 0;
 
                 if (HumanText == Barcode.Barcodes.YesNoEnum.Yes)
                 {
@@ -721,7 +720,6 @@ namespace Net.PelriNex
                      (barcodeType == Barcode.Barcodes.BarcodeEnum.ITF14))
             {
                 int totalThinBar = 0;
-                int totalBar = 0;
                 double totalThickBar = 0;
                 double totalWidth = 0;
 
@@ -733,16 +731,14 @@ namespace Net.PelriNex
                 for (int k = 0; k < barcodeStr.Length; k++)
                 {
                     // 't' is a thin element counted as one module; 'w' is a wide element counted
-                    // as barWidthRatio modules. totalBar is not used afterwards.
+                    // as barWidthRatio modules.
                     if (barcodeStr[k] == 't')
                     {
                         totalThinBar++;
-                        totalBar++;
                     }
                     else if (barcodeStr[k] == 'w')
                     {
                         totalThickBar += barWidthRatio;
-                        totalBar += 3;
                     }
                 }
 
