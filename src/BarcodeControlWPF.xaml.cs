@@ -488,7 +488,7 @@ namespace Net.PelriNex
                     }
                 }                                
                 else
-                    barWidth = (double)(drawRect.Width / totalChars);
+                    barWidth = drawRect.Width / totalChars;
 
                 // Bars never go below 1 unit wide even if the barcode then overflows the control.
                 if (barWidth < 1)
@@ -681,7 +681,7 @@ namespace Net.PelriNex
                     }
                 }
                 else
-                    barWidth = (double)((drawRect.Width - guardWidth - guardWidthHalf) / barcodeStr.Length);
+                    barWidth = (drawRect.Width - guardWidth - guardWidthHalf) / barcodeStr.Length;
                                 
                 // Saved before the 1-unit floor so the extended text positions follow the exact
                 // module width.
@@ -1016,7 +1016,7 @@ namespace Net.PelriNex
 
                 // Each half holds 6 digits across 42 modules, so each digit gets 7 modules; at a
                 // module width of 2 that is 14 units.
-                double charWidth = (double)((skipBarWidth * 42) / 6);
+                double charWidth = (skipBarWidth * 42) / 6;
                                 
                 // The left half starts after the first digit and the 3-module start guard, plus a
                 // 2-unit gap.
@@ -1049,7 +1049,7 @@ namespace Net.PelriNex
 
                 // UPCA puts 5 digits in each 35-module half, 7 modules each; the first and last
                 // digits are drawn outside the bars.
-                double charWidth = (double)((skipBarWidth * 35) / 5);
+                double charWidth = (skipBarWidth * 35) / 5;
                 
                 gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + 2, textY, skipBarWidth * 35, textHeight));
 
@@ -1078,7 +1078,7 @@ namespace Net.PelriNex
                 gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
                 gp.DrawText(formattedText, new Point(textX, textY));
 
-                double digWidth = (double)((skipBarWidth * 42) / 6);
+                double digWidth = (skipBarWidth * 42) / 6;
                 
                 gp.DrawRectangle(backgroundBrush , new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + 2, textY, skipBarWidth * 42, textHeight));
 
@@ -1097,7 +1097,7 @@ namespace Net.PelriNex
             {                
                 // EAN8 has no outside digit; each half holds 4 digits across 28 modules, with the
                 // right half starting 33 modules along after the centre guard.
-                double digWidth = (double)((skipBarWidth * 28) / 4);
+                double digWidth = (skipBarWidth * 28) / 4;
                 
                 gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + skipBarWidth * 3 + 1, textY, skipBarWidth * 28, textHeight));
 
