@@ -96,7 +96,7 @@ namespace Net.PelriNex
         /// Stored only through FromRotated; nothing in this file reads it.
         /// </summary>
         private int fromRotated;
-        private Rectangle oRect;       
+        private Rectangle oldRect;       
         private double barWidthRatio;
         /// <summary>
         /// ITF14 quiet zone counted in multiples of the bar width; OnRender turns 0 into 10 before
@@ -364,8 +364,8 @@ namespace Net.PelriNex
         Description("OldRect")]
         public Rectangle OldRect
         {
-            get { return oRect;}
-            set { oRect= value;}
+            get { return oldRect;}
+            set { oldRect= value;}
         }
 
         /// <summary>
@@ -418,8 +418,8 @@ namespace Net.PelriNex
         /// <summary>
         /// OnRender Method. Framework method.
         /// </summary>
-        /// <param name="gp"></param>
-        protected override void OnRender(DrawingContext gp)
+        /// <param name="drawingContext"></param>
+        protected override void OnRender(DrawingContext drawingContext)
         {
             string barcodeStr = "";
             string humanTextStr = "";
@@ -443,7 +443,7 @@ namespace Net.PelriNex
 
             // Fill the whole control first so the white gaps between bars and any area the bars
             // leave uncovered show the background.
-            gp.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), drawRect);
+            drawingContext.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), drawRect);
 
             Barcode.Barcodes bc = new Barcode.Barcodes();
             bc.BarcodeType = barcodeType;
@@ -538,7 +538,7 @@ namespace Net.PelriNex
                     if (barcodeStr[k] == 'i' || barcodeStr[k] == 'I') width = barWidth * 9;
                     
                     drawRect = new Rect(drawX, 0, width, drawY);
-                    gp.DrawRectangle(brush, new Pen(), drawRect);
+                    drawingContext.DrawRectangle(brush, new Pen(), drawRect);
                     drawX += width;                    
                 }
             }
@@ -554,7 +554,7 @@ namespace Net.PelriNex
                 double barWidthLarge;
 
                 double txtHeight = 0;
-                double txtHeightCalc = 0;
+                double topTextHeight = 0;
 
                 // POSTNET sizes are fixed in inches times 96 units per inch, so they do not follow
                 // MinBarWidth or the control's size.
@@ -569,7 +569,7 @@ namespace Net.PelriNex
                     InitFormattedText(humanTextStr);
                     txtHeight = formattedText.Height;
                     if (TextLocation == Barcode.Barcodes.TextLocationEnum.Top)
-                        txtHeightCalc = txtHeight;
+                        topTextHeight = txtHeight;
                 }
 
                 // The bars are 12 units high plus the text height, and the control is resized to
@@ -584,7 +584,7 @@ namespace Net.PelriNex
                 double drawY = drawRect.Height;
                 // Height left for the bars once the text is taken away; short bars take the lower
                 // 40% of it.
-                double drawYCalc1 = drawY - txtHeight;
+                double barAreaHeight = drawY - txtHeight;
 
                 for (int k = 0; k < barcodeStr.Length; k++)
                 {                    
@@ -592,7 +592,7 @@ namespace Net.PelriNex
                     if (barcodeStr[k] == 'b')
                     {                        
                         drawRect = new Rect(drawX, 0, barWidth, drawY);
-                        gp.DrawRectangle(blackBrush, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(blackBrush, new Pen(), drawRect);
                         drawX += barWidth;
                     }
 
@@ -601,14 +601,14 @@ namespace Net.PelriNex
                         // Short bars start 60% of the way down the bar area, moved down by the
                         // text height when the text is on top, so they line up with the bottoms of
                         // the full bars.
-                        drawRect = new Rect(drawX, txtHeightCalc + 0.6 * (drawYCalc1), barWidth, 0.4 * (drawYCalc1));
-                        gp.DrawRectangle(blackBrush, new Pen(), drawRect);
+                        drawRect = new Rect(drawX, topTextHeight + 0.6 * barAreaHeight, barWidth, 0.4 * barAreaHeight);
+                        drawingContext.DrawRectangle(blackBrush, new Pen(), drawRect);
                         drawX += barWidth;
                     }
                     else if (barcodeStr[k] == 's')
                     {
                         drawRect = new Rect(drawX, 0, 1.3 * barWidth, drawY);
-                        gp.DrawRectangle(whiteBrush, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(whiteBrush, new Pen(), drawRect);
                         drawX += 1.3 * barWidth;
                     }
                 }
@@ -699,13 +699,13 @@ namespace Net.PelriNex
                     if (barcodeStr[k] == 'b')
                     {
                         drawRect = new Rect(drawX, 0, barWidth, drawY);
-                        gp.DrawRectangle(blackBrush, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(blackBrush, new Pen(), drawRect);
                         drawX += barWidth;
                     }
                     else if (barcodeStr[k] == 'w')
                     {
                         drawRect = new Rect(drawX, 0, barWidth, drawY);
-                        gp.DrawRectangle(whiteBrush, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(whiteBrush, new Pen(), drawRect);
                         drawX += barWidth;
                     }
                 }
@@ -804,13 +804,13 @@ namespace Net.PelriNex
                     if (barcodeStr[k] == 't')
                     {                       
                         drawRect = new Rect(drawX, 0, barWidth, drawRect.Height);
-                        gp.DrawRectangle(fillColor, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(fillColor, new Pen(), drawRect);
                         drawX += barWidth;
                     }
                     else if (barcodeStr[k] == 'w')
                     {                        
                         drawRect = new Rect(drawX, 0, thickBarWidth, drawRect.Height);
-                        gp.DrawRectangle(fillColor, new Pen(), drawRect);
+                        drawingContext.DrawRectangle(fillColor, new Pen(), drawRect);
                         drawX += thickBarWidth;
                     }
                     // The toggle flips after every character, including ones that are neither 't'
@@ -824,7 +824,7 @@ namespace Net.PelriNex
 #endregion           
             // Text goes on top of the bars, and the ITF14 bearers are drawn after the text so they
             // stay visible.
-            DrawHumanText(gp, clrect, humanTextStr, eanStr);
+            DrawHumanText(drawingContext, clrect, humanTextStr, eanStr);
 
             drawRect = clrect;
 
@@ -834,38 +834,38 @@ namespace Net.PelriNex
                 {
                     // Bearer thickness is the thick-bar width; at a bar width of 2 and a ratio of
                     // 3 it is 6 units.
-                    double rwidth = barWidthRatio * barWidth;
+                    double bearerWidth = barWidthRatio * barWidth;
                     if (TextLocation == Barcode.Barcodes.TextLocationEnum.Bottom)
                     {
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, drawRect.Width, rwidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, drawRect.Width, bearerWidth));
                         // This depends on formattedText holding the last text measured in
                         // DrawHumanText, so the lower bearer sits just above the text row.
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - formattedText.Height - rwidth, drawRect.Width, rwidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - formattedText.Height - bearerWidth, drawRect.Width, bearerWidth));
                     }
                     else
                     {
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, drawRect.Width, rwidth));
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - rwidth, drawRect.Width, rwidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, drawRect.Width, bearerWidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - bearerWidth, drawRect.Width, bearerWidth));
                     }
                 }
                 else
                 {
-                    double rwidth = barWidthRatio * barWidth;
+                    double bearerWidth = barWidthRatio * barWidth;
                     if (TextLocation == Barcode.Barcodes.TextLocationEnum.Bottom)
                     {
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, rwidth, drawRect.Height - formattedText.Height));
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(drawRect.Width - rwidth, 0, rwidth, drawRect.Height - formattedText.Height));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, bearerWidth, drawRect.Height - formattedText.Height));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(drawRect.Width - bearerWidth, 0, bearerWidth, drawRect.Height - formattedText.Height));
 
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, drawRect.Width, rwidth));
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - formattedText.Height - rwidth, drawRect.Width, rwidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0, drawRect.Width, bearerWidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - formattedText.Height - bearerWidth, drawRect.Width, bearerWidth));
                     }
                     else
                     {
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, rwidth, drawRect.Height - formattedText.Height));
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(drawRect.Width - rwidth, 0 + formattedText.Height, rwidth, drawRect.Height - formattedText.Height));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, bearerWidth, drawRect.Height - formattedText.Height));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(drawRect.Width - bearerWidth, 0 + formattedText.Height, bearerWidth, drawRect.Height - formattedText.Height));
 
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, drawRect.Width, rwidth));
-                        gp.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - rwidth, drawRect.Width, rwidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + formattedText.Height, drawRect.Width, bearerWidth));
+                        drawingContext.DrawRectangle(blackBrush, new Pen(blackBrush, 1), new Rect(0, 0 + drawRect.Height - bearerWidth, drawRect.Width, bearerWidth));
                     }
                 }
             }
@@ -886,9 +886,9 @@ namespace Net.PelriNex
         /// Uses the control's FontFamily and FontSize with a fixed culture of en-US; the brush
         /// chosen is whatever blackBrush holds when it is called.
         /// </summary>
-        private void InitFormattedText(string humanTextStr)
+        private void InitFormattedText(string text)
         {
-            formattedText = new FormattedText(humanTextStr,
+            formattedText = new FormattedText(text,
                         CultureInfo.GetCultureInfo("en-us"),
                         FlowDirection.LeftToRight,
                         new Typeface(FontFamily.ToString()),
@@ -899,7 +899,7 @@ namespace Net.PelriNex
         /// Draws the text row over the bars, first filling a background strip so bars that run into
         /// the text area do not show through it.
         /// </summary>
-        private void DrawHumanText(DrawingContext gp, Rect clrect, string humanTextStr, string eanStr)
+        private void DrawHumanText(DrawingContext drawingContext, Rect clrect, string humanTextStr, string eanStr)
         {
             InitFormattedText(humanTextStr);
 
@@ -948,7 +948,7 @@ namespace Net.PelriNex
                                (BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCE))
                     {
                         textX = 0;
-                        DrawExtendedText(gp, humanTextStr, whiteBrush, blackBrush, textHeight, textX, textY);
+                        DrawExtendedText(drawingContext, humanTextStr, whiteBrush, blackBrush, textHeight, textX, textY);
                         extendedDrawn = true;
                     }
                 }
@@ -956,8 +956,8 @@ namespace Net.PelriNex
                 {
                     // The strip is one unit taller than the text to cover any bar edge left below
                     // it.
-                    gp.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight + 1));                
-                    gp.DrawText(formattedText, new Point(textX, textY));
+                    drawingContext.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight + 1));                
+                    drawingContext.DrawText(formattedText, new Point(textX, textY));
                 }
                 // The ISBN/ISSN line goes on the side away from the main text: at the top when the
                 // main text is at the bottom.
@@ -990,8 +990,8 @@ namespace Net.PelriNex
                             textY = clrect.Height - textHeight;
                         }
 
-                        gp.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight));
-                        gp.DrawText(formattedText, new Point(textX, textY));
+                        drawingContext.DrawRectangle(whiteBrush, new Pen(whiteBrush, 1), new Rect(0, textY, wndwidth, textHeight));
+                        drawingContext.DrawText(formattedText, new Point(textX, textY));
                     }
                 }
             }
@@ -1002,7 +1002,7 @@ namespace Net.PelriNex
         /// The EAN13 and UPCE parts read 13 and 8 characters of humanTextStr, UPCA 12 and EAN8 8,
         /// so the text needs at least that many characters.
         /// </summary>
-        private void DrawExtendedText(DrawingContext gp, string humanTextStr, Brush backgroundBrush, Brush foregroundBrush, double textHeight, double textX, double textY)
+        private void DrawExtendedText(DrawingContext drawingContext, string humanTextStr, Brush backgroundBrush, Brush foregroundBrush, double textHeight, double textX, double textY)
         {
             double gwidth;
             
@@ -1011,32 +1011,32 @@ namespace Net.PelriNex
                 InitFormattedText(humanTextStr[0].ToString());                
                 gwidth = formattedText.Width;
 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
-                gp.DrawText(formattedText, new Point(textX, textY));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
+                drawingContext.DrawText(formattedText, new Point(textX, textY));
 
                 // Each half holds 6 digits across 42 modules, so each digit gets 7 modules; at a
                 // module width of 2 that is 14 units.
-                double charWidth = (skipBarWidth * 42) / 6;
+                double digitWidth = (skipBarWidth * 42) / 6;
                                 
                 // The left half starts after the first digit and the 3-module start guard, plus a
                 // 2-unit gap.
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0+gwidth+(skipBarWidth*3)+2, textY, skipBarWidth*42, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0+gwidth+(skipBarWidth*3)+2, textY, skipBarWidth*42, textHeight));
 
                 int i;
                 for (i = 0; i < 6; i++)
                 {
                     InitFormattedText(humanTextStr[i+1].ToString());
-                    gp.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 3) + i * charWidth + ((charWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 3) + i * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
 
                 // The right half starts 47 modules along: 42 for the left digits and 5 for the
                 // centre guard.
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + gwidth + (skipBarWidth * 3) + (skipBarWidth * 47) - 1, textY, skipBarWidth * 42, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + gwidth + (skipBarWidth * 3) + (skipBarWidth * 47) - 1, textY, skipBarWidth * 42, textHeight));
 
                 for (i = 0; i < 6; i++)
                 {
                     InitFormattedText(humanTextStr[i+7].ToString());
-                    gp.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 3) + skipBarWidth * 47 + i * charWidth + ((charWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 3) + skipBarWidth * 47 + i * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
             }
             else if (BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCA)
@@ -1044,76 +1044,76 @@ namespace Net.PelriNex
                 InitFormattedText(humanTextStr[0].ToString());
                 gwidth = formattedText.Width;
 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
-                gp.DrawText(formattedText, new Point(textX, textY));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
+                drawingContext.DrawText(formattedText, new Point(textX, textY));
 
                 // UPCA puts 5 digits in each 35-module half, 7 modules each; the first and last
                 // digits are drawn outside the bars.
-                double charWidth = (skipBarWidth * 35) / 5;
+                double digitWidth = (skipBarWidth * 35) / 5;
                 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + 2, textY, skipBarWidth * 35, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + 2, textY, skipBarWidth * 35, textHeight));
 
                 int k;
                 for (k = 0; k < 5; k++)
                 {
                     InitFormattedText(humanTextStr[k + 1].ToString());
-                    gp.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + k * charWidth + ((charWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + k * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + (skipBarWidth * 40) - 1, textY, skipBarWidth * 35, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + (skipBarWidth * 40) - 1, textY, skipBarWidth * 35, textHeight));
 
                 for (k = 0; k < 5; k++)
                 {
                     InitFormattedText(humanTextStr[k + 6].ToString());
-                    gp.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + skipBarWidth * 40 + k * charWidth + ((charWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + skipBarWidth * 40 + k * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + skipBarWidth * 85 + 3, textY, formattedText.Width, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 10 + skipBarWidth * 85 + 3, textY, formattedText.Width, textHeight));
                 InitFormattedText(humanTextStr[11].ToString());
-                gp.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + skipBarWidth * 85 +2, textY));
+                drawingContext.DrawText(formattedText, new Point(textX + gwidth + (skipBarWidth * 10) + skipBarWidth * 85 +2, textY));
             }
 
             else if (BarcodeType == Barcode.Barcodes.BarcodeEnum.UPCE)
             {                                
                 InitFormattedText(humanTextStr[0].ToString());                
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
-                gp.DrawText(formattedText, new Point(textX, textY));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0, textY, formattedText.Width, textHeight));
+                drawingContext.DrawText(formattedText, new Point(textX, textY));
 
-                double digWidth = (skipBarWidth * 42) / 6;
+                double digitWidth = (skipBarWidth * 42) / 6;
                 
-                gp.DrawRectangle(backgroundBrush , new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + 2, textY, skipBarWidth * 42, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush , new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + 2, textY, skipBarWidth * 42, textHeight));
 
                 int i;
                 for (i = 0; i < 6; i++)
                 {
                     InitFormattedText(humanTextStr[i+1].ToString());
-                    gp.DrawText(formattedText, new Point(textX + formattedText.Width + skipBarWidth * 3 + i * digWidth + ((digWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + formattedText.Width + skipBarWidth * 3 + i * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
                 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 2, textY, formattedText.Width, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 2, textY, formattedText.Width, textHeight));
                 InitFormattedText(humanTextStr[7].ToString());
-                gp.DrawText(formattedText, new Point(textX + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 4, textY));
+                drawingContext.DrawText(formattedText, new Point(textX + formattedText.Width + skipBarWidth * 3 + skipBarWidth * 48 + 4, textY));
             }
             else if (BarcodeType == Barcode.Barcodes.BarcodeEnum.EAN8)
             {                
                 // EAN8 has no outside digit; each half holds 4 digits across 28 modules, with the
                 // right half starting 33 modules along after the centre guard.
-                double digWidth = (skipBarWidth * 28) / 4;
+                double digitWidth = (skipBarWidth * 28) / 4;
                 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + skipBarWidth * 3 + 1, textY, skipBarWidth * 28, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + skipBarWidth * 3 + 1, textY, skipBarWidth * 28, textHeight));
 
                 int i;
                 for (i = 0; i < 4; i++)
                 {
                     InitFormattedText(humanTextStr[i].ToString());
-                    gp.DrawText(formattedText, new Point(textX + skipBarWidth * 3 + i * digWidth + ((digWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + skipBarWidth * 3 + i * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
 
-                gp.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + skipBarWidth * 3 + skipBarWidth * 33 - 1, textY, skipBarWidth * 28, textHeight));
+                drawingContext.DrawRectangle(backgroundBrush, new Pen(whiteBrush, 1), new Rect(0 + skipBarWidth * 3 + skipBarWidth * 33 - 1, textY, skipBarWidth * 28, textHeight));
 
                 for (i = 0; i < 4; i++)
                 {
                     InitFormattedText(humanTextStr[i + 4].ToString());
-                    gp.DrawText(formattedText, new Point(textX + skipBarWidth * 3 + skipBarWidth * 33 + i * digWidth + ((digWidth - formattedText.Width) / 2), textY));
+                    drawingContext.DrawText(formattedText, new Point(textX + skipBarWidth * 3 + skipBarWidth * 33 + i * digitWidth + ((digitWidth - formattedText.Width) / 2), textY));
                 }
 
             }
