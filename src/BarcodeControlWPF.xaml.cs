@@ -1,8 +1,6 @@
-using System.Dynamic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;     //for UserControl
-using System.ComponentModel;       //for DesignerProperties
+using System.ComponentModel;       //for Category and Description
 using System.Windows.Media;           //for Brush
 using System.Globalization;
 using System.Windows.Shapes;
